@@ -116,6 +116,20 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
         }
 
         /// <summary>
+        /// Application.Exit on the send thread would run Closing there, whose Abort ends that
+        /// thread before the quit reaches the message loop, so it is marshalled to the UI thread.
+        /// </summary>
+        private void ShutDown() {
+            if (this.InvokeRequired) {
+                ShutDownCallback d = new ShutDownCallback(ShutDown);
+                this.Invoke(d);
+            }
+            else {
+                System.Windows.Forms.Application.Exit();
+            }
+        }
+
+        /// <summary>
         /// Clean up any resources being used.
         /// </summary>
 	protected override void Dispose(bool disposing)
@@ -576,7 +590,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
 
                 if (m_fQuiteMode)
                 {
-                    System.Windows.Forms.Application.Exit();
+                    ShutDown();
                 }
             }
         }
