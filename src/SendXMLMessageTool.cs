@@ -299,15 +299,16 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
                 this.Visible = true;
             }
 
-            // A destination is required. Without one only the usage text is shown, but Activated
-            // still runs.
+            // A destination is required. Without one only the usage text is shown, and fOnce keeps
+            // Activated from connecting or sending.
             if (m_szDestCoreName =="") {
                 Usage ();
+                fOnce = true;
                 return;
             }
 
-            // A load failure is shown to the user and not rethrown, so Activated then searches an
-            // empty document.
+            // A load failure is shown to the user and not rethrown; fOnce keeps Activated from
+            // connecting or sending.
             try
             {
                 // open the message file
@@ -318,6 +319,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
                 tb_main.Text = "File - "+ m_InputFileName;
                 this.Text = " Missing or invalid!!!";
                 btn_ok.Text = "Exit";
+                fOnce = true;
             }
         }
 
