@@ -481,11 +481,16 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
                 // Now get all the input data
                 foreach ( XmlElement xnPrompt in xnlPromptSets)
                 {
-                    // This reads every matched prompt, including hidden ones, so a prompt with no
-                    // field throws KeyNotFoundException.
+                    // A prompt hidden by Depends has no field and keeps its /v value.
                     string strKey = xnPrompt.GetAttribute("Name");
                     
-                    string strValue = fcDialog.GetFieldStringValue(strKey);
+                    string strValue;
+                    try {
+                        strValue = fcDialog.GetFieldStringValue(strKey);
+                    }
+                    catch (System.Collections.Generic.KeyNotFoundException) {
+                        continue;
+                    }
 					// re-add the % signs
 					m_htReplacementStrings["%"+strKey+"%"] = strValue;
                 }
