@@ -110,10 +110,9 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
 
             m_Parent.Controls.Add(comboBox);
 
-            // The scroll bar width is added only when this box is wider than the current maximum.
-            // With two 128-wide boxes and a 17-wide bar, the first gives 145 and the second keeps
-            // 145.
-            m_MaxValueWidth = (m_MaxValueWidth >= comboBox.Width) ? m_MaxValueWidth : comboBox.Width+m_iVertSBW;
+            // The box counts with its scroll bar width: a 128-wide box and a 17-wide bar give 145,
+            // whether a 128-wide text box came before it or not.
+            m_MaxValueWidth = (m_MaxValueWidth >= comboBox.Width+m_iVertSBW) ? m_MaxValueWidth : comboBox.Width+m_iVertSBW;
         }
 
 

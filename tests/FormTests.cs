@@ -40,14 +40,14 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool.Tests
         }
 
         [Fact]
-        public void DropDownAfterATextBoxKeepsTheTextBoxWidth()
+        public void DropDownAfterATextBoxReservesItsScrollBar()
         {
             Form dialog = new Form();
             FieldCreator fc = new FieldCreator(dialog);
             fc.AddField("Text", "");
             fc.AddField("Choice", new string[] { "One" });
             fc.Complete();
-            Assert.Equal(dialog.Controls[0].Width + 128 + 10, dialog.Width);
+            Assert.Equal(dialog.Controls[0].Width + 128 + SystemInformation.VerticalScrollBarWidth + 10, dialog.Width);
         }
 
         [Fact]
