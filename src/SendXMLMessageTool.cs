@@ -283,11 +283,11 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
                 else if (sItem.StartsWith("/d"))
                     m_szDestCoreName = sItem.Substring(2);
                 else if (sItem.StartsWith("/v")) {
-                    // Expects /vname=value. Without '=' the strItems[1] lookup throws, and a
-                    // repeated name makes Add throw.
-                    string[] strItems = sItem.Split('=');
+                    // Expects /vname=value; the value may hold '='. Without '=' the value is
+                    // empty, and a repeated name keeps the last value.
+                    string[] strItems = sItem.Split(new char[] {'='}, 2);
                     string strKey = "%" + strItems[0].Substring(2) + "%";
-                    m_htReplacementStrings.Add(strKey, strItems[1]);
+                    m_htReplacementStrings[strKey] = (strItems.Length > 1) ? strItems[1] : "";
                 }
                 else if (sItem.StartsWith("/m"))
                     m_szMessageName = sItem.Substring(2);
