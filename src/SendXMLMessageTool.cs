@@ -243,11 +243,15 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
 		{
             try
             {
-                // Any exception leaving the message loop is swallowed, so the process ends with no
-                // error shown.
+                // An exception leaving the message loop is shown, and the process ends with exit
+                // code 1.
                 System.Windows.Forms.Application.Run(new SendXMLMessageTool()); ;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(ex.Message, "Error");
+                Environment.ExitCode = 1;
+            }
         }
 
         public bool IsAlpha(string strToCheck)
