@@ -46,7 +46,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
         private System.Text.StringBuilder m_MsgRecved;
         private string m_MessageToSend = "";
         private System.Collections.Hashtable m_htReplacementStrings = new Hashtable();
-        private bool m_fQuiteMode = false;
+        private bool m_fQuietMode = false;
         private bool m_fExiting = false;
         private System.Xml.XmlDocument m_xd = new XmlDocument();
         private SS_ApiEx ss = null;
@@ -273,13 +273,13 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
             m_AppDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
             m_InputFileName = m_AppDir + "\\" + MESSAGE_FILE;
 
-            // check for quite mode
+            // check for quiet mode
             foreach (string sItem in System.Environment.GetCommandLineArgs())
             {
                 // The arguments are matched exactly or by prefix. "/q" has to be tested before the
                 // prefix checks.
                 if (sItem == "/q") {
-                    m_fQuiteMode = true;
+                    m_fQuietMode = true;
                     this.WindowState = FormWindowState.Minimized;
                 }
                 else if (sItem.StartsWith("/a"))
@@ -296,7 +296,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
                 else if (sItem.StartsWith("/m"))
                     m_szMessageName = sItem.Substring(2);
             }
-            if (m_fQuiteMode) {
+            if (m_fQuietMode) {
                 this.Visible = false;
             }
             else {
@@ -596,10 +596,10 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
 
                 // In quiet mode a failed send waits 10 seconds before exiting so the result stays
                 // on screen.
-                if ((uiRc != 0) && (m_fQuiteMode))
+                if ((uiRc != 0) && (m_fQuietMode))
                     Thread.Sleep(10000);
 
-                if (m_fQuiteMode)
+                if (m_fQuietMode)
                 {
                     ShutDown();
                 }
