@@ -126,9 +126,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
         /// </summary>
         public string GetFieldStringValue(string name)
         {
-            string Value = m_values[name].Text;
-
-            return Value;
+            return m_values[name].Text;
         }
 
         /// <summary>

@@ -245,7 +245,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
             {
                 // An exception leaving the message loop is shown, and the process ends with exit
                 // code 1.
-                System.Windows.Forms.Application.Run(new SendXMLMessageTool()); ;
+                System.Windows.Forms.Application.Run(new SendXMLMessageTool());
             }
             catch (Exception ex)
             {
@@ -390,9 +390,6 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
 
                 // get the action
                 m_szAction = xnMessage.Attributes["Action"].InnerText;
-
-                // get the name
-                string strName = xnMessage.Attributes["Name"].InnerText;
 
                 // get the timeout
                 XmlNode xnTimeout = xnMessage.Attributes["Timeout"];
