@@ -51,7 +51,7 @@ namespace Intermec.Application.SmartSystems.SendXMLMessageTool
 
             // Labels get TabIndex 0 and do not take from the tab counter, so only value controls
             // and buttons follow the row order.
-            label.Location = new System.Drawing.Point(10, m_iVerticalPosition);
+            label.Location = new System.Drawing.Point(m_iHSpacing, m_iVerticalPosition);
             label.Name = "label" + m_iVerticalPosition;
             label.TabIndex = 0;
             label.Text = name;
